@@ -15,7 +15,7 @@ public class GarageVehiclePanel : MonoBehaviour
     public bool[] ownedCars;
     private Text vehicleNameText;
     public string shaderName1Color, shaderName2Color;
-    public MaterialArray2D[] vehicleMaterials;
+    public CarCustomization.MaterialArray2D[] vehicleMaterials;
     public GameObject[] paintButtons;
     public int[] vehiclePaint;
     private int selectedPaint;
