@@ -685,7 +685,7 @@ public class GarageVehiclePanel : MonoBehaviour
                     upgradeCost += (vehicleStatIncreaseBar[2].fillAmount - vehicleStatBar[2].fillAmount) * upgradePrices[2].x;
                     upgradeCost += (vehicleStatIncreaseBar[3].fillAmount - vehicleStatBar[3].fillAmount) * upgradePrices[3].x;
                     upgradeCost *= 10;
-                    int cost = (int)upgradeCost;
+                    int cost = (int)(upgradeCost + 0.5f);
                     child.GetComponent<Text>().text = cost.ToString();
                 }
             }
@@ -701,7 +701,7 @@ public class GarageVehiclePanel : MonoBehaviour
                     upgradeCost += (vehicleStatIncreaseBar[2].fillAmount - vehicleStatBar[2].fillAmount) * upgradePrices[2].y;
                     upgradeCost += (vehicleStatIncreaseBar[3].fillAmount - vehicleStatBar[3].fillAmount) * upgradePrices[3].y;
                     upgradeCost *= 10;
-                    int cost = (int)upgradeCost;
+                    int cost = (int)(upgradeCost + 0.5f);
                     child.GetComponent<Text>().text = cost.ToString();
                 }
             }
