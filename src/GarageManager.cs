@@ -15,23 +15,22 @@ public class GarageManager : MonoBehaviour
 
     public bool SpendMoney(int amount)
     {
-        if (amount > money)
-        {
-            return false;
-        }
-        money -= amount;
-        PlayerPrefsHelper.SetInt("money", money);
-        return true;
+        return Spend(ref money, "money", amount);
     }
 
     public bool SpendGold(int amount)
     {
-        if (amount > gold)
+        return Spend(ref gold, "gold", amount);
+    }
+
+    bool Spend(ref int purse, string key, int amount)
+    {
+        if (amount > purse)
         {
             return false;
         }
-        gold -= amount;
-        PlayerPrefsHelper.SetInt("gold", gold);
+        purse -= amount;
+        PlayerPrefsHelper.SetInt(key, purse);
         return true;
     }
 }
