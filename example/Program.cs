@@ -17,7 +17,6 @@ for (string line; (line = Console.ReadLine()) != null;)
         continue;
     }
     Console.WriteLine("> " + line);
-    MethodInfo method = typeof(GarageVehiclePanel).GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
     try
     {
         switch (words[0])
@@ -30,6 +29,7 @@ for (string line; (line = Console.ReadLine()) != null;)
                 RatemeHandler.Instance.DontAskAgain();
                 break;
             default:
+                MethodInfo method = typeof(GarageVehiclePanel).GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 if (method == null)
                 {
                     Console.WriteLine("Unknown tap: " + words[0]);
